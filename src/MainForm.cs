@@ -186,10 +186,13 @@ public class MainForm : Form
             Font = new Font("Segoe UI", 9.5f, FontStyle.Bold),
         };
 
+        // Docked to the top, not filled: under Mono a filled panel makes the auto-sized group box
+        // grow into the results box's room.
         var layout = new TableLayoutPanel
         {
-            Dock = DockStyle.Fill,
+            Dock = DockStyle.Top,
             ColumnCount = 2,
+            RowCount = 8,
             AutoSize = true,
             Font = new Font("Segoe UI", 9.5f, FontStyle.Regular),
         };
