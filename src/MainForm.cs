@@ -51,7 +51,7 @@ public class MainForm : Form
 
     private void BuildUI()
     {
-        Text = $"DB Comparator {AppInfo.DisplayVersion}";
+        Text = $"{AppInfo.Name} {AppInfo.DisplayVersion}";
         Size = new Size(960, 720);
         MinimumSize = new Size(800, 600);
         StartPosition = FormStartPosition.CenterScreen;
@@ -150,7 +150,7 @@ public class MainForm : Form
         {
             ForeColor = Color.FromArgb(0, 120, 215),
             IsLink = true,
-            ToolTipText = "About DB Comparator",
+            ToolTipText = $"About {AppInfo.Name}",
         };
         aboutLabel.Click += (_, _) =>
         {
