@@ -373,7 +373,7 @@ public class MainForm : Form
 
     private void RenderResult(CompareResult r)
     {
-        AppendLine($"=== Database Comparison Report ===", Color.Cyan);
+        AppendLine("=== Database Comparison Report ===", Color.Cyan);
         AppendLine($"  Clean  DB : {r.Db1Name}", Color.DarkGray);
         AppendLine($"  Custom DB : {r.Db2Name}", Color.DarkGray);
         AppendLine($"  Run at    : {r.Timestamp:yyyy-MM-dd HH:mm:ss}", Color.DarkGray);
